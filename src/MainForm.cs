@@ -207,7 +207,7 @@ namespace ScreenResGuide
 			// MainForm
 			// 
 			this.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
-			this.AutoScroll = true;
+			this.AutoScroll = false;
 			this.BackColor = System.Drawing.SystemColors.Control;
 			this.ClientSize = new System.Drawing.Size(543, 111);
 			this.Controls.Add(this.checkPinned);
