@@ -13,14 +13,14 @@ namespace ScreenResGuide
 
 		public static void Highlight(IntPtr hWnd)
 		{
-			Win32.RECT rect;
-			Win32.GetWindowRect(hWnd, out rect);
-
 			IntPtr hDC = Win32.GetWindowDC(hWnd);
 			if (hDC == IntPtr.Zero)
 			{
 				return;
 			}
+
+			Win32.RECT rect;
+			Win32.GetWindowRect(hWnd, out rect);
 
 			// Drawn with a solid pen inside the window's edge, so drawing it again on every mouse
 			// move looks the same.
