@@ -16,9 +16,11 @@ namespace ScreenResGuide
 		{
 			try
 			{
+				// A copy, as an image read from a stream needs that stream for as long as it lives.
 				using (Stream stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceName))
+				using (Image image = Image.FromStream(stream))
 				{
-					return Image.FromStream(stream);
+					return new Bitmap(image);
 				}
 			}
 			catch (Exception)
