@@ -467,8 +467,6 @@ namespace ScreenResGuide
 				}
 				else
 				{
-					hPreviousWindow = hWnd;
-
 					// Shows the handle in hexadecimal; the cast to int assumes a handle that fits
 					// in 32 bits.
 					textWindowHandle.Text = string.Format("{0:x}", (int)hWnd);
@@ -493,6 +491,7 @@ namespace ScreenResGuide
 					}
 
 					// Highlight the window
+					hPreviousWindow = hWnd;
 					WindowHighlighter.Highlight(hWnd);
 				}
 			}

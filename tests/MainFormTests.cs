@@ -130,6 +130,8 @@ namespace ScreenResGuide.Tests
 		[Fact]
 		public void FinderToolPutsTheWindowUnderThePointerIntoTheFrame()
 		{
+			Button child = new Button { Bounds = new Rectangle(0, 0, 50, 50) };
+			target.Controls.Add(child);
 			Point start = target.Location;
 			DragFinderTo(form.PointToScreen(new Point(100, 100)));
 			Assert.Equal(start, target.Location);
@@ -144,6 +146,12 @@ namespace ScreenResGuide.Tests
 			Send(Win32.WM_MOUSEMOVE);
 			Assert.Equal(string.Format("{0:x}", (int)target.Handle), Field<TextBox>("textWindowHandle").Text);
 			Assert.Equal("Target", Field<TextBox>("textWindowCaption").Text);
+
+			// Over a child control the outline is on its top-level window, which is refreshed later.
+			Cursor.Position = child.PointToScreen(new Point(25, 25));
+			Pump();
+			Send(Win32.WM_MOUSEMOVE);
+			Assert.Equal(target.Handle, Field<IntPtr>("hPreviousWindow"));
 
 			Send(Win32.WM_LBUTTONUP);
 			Pump();
