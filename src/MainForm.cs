@@ -331,7 +331,7 @@ namespace ScreenResGuide
 			// taking focus from this form.
 			Win32.SetWindowPos(
 				hCapturedWindow,
-				(IntPtr)0,
+				IntPtr.Zero,
 				ptView.X,
 				ptView.Y,
 				panelView.ClientSize.Width,
