@@ -227,7 +227,7 @@ namespace ScreenResGuide
 			this.TopMost = true;
 			this.TransparencyKey = System.Drawing.Color.Magenta;
 			this.Resize += new System.EventHandler(this.MainForm_Resize);
-			this.Load += new System.EventHandler(this.Form1_Load);
+			this.Load += new System.EventHandler(this.MainForm_Load);
 			this.Move += new System.EventHandler(this.MainForm_Move);
 			((System.ComponentModel.ISupportInitialize)(this.trackBarResolution)).EndInit();
 			this.ResumeLayout(false);
@@ -275,7 +275,7 @@ namespace ScreenResGuide
 		/// <summary>
 		/// Applies the initial slider position so the frame starts at a known resolution.
 		/// </summary>
-		private void Form1_Load(object sender, System.EventArgs e)
+		private void MainForm_Load(object sender, System.EventArgs e)
 		{
 			trackBarResolution_ValueChanged(trackBarResolution, new System.EventArgs());
 		}
